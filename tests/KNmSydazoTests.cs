@@ -117,8 +117,8 @@ namespace KNmSydazoBD.Tests
             Assert.Equal(new object[] { "NM001", "NM002" }, datos);
             Assert.Equal(3, cliente.GenerarRMT(new object[] { 1, 2, 3 }));
             cliente.AsignaEmpresa(new object[] { "EMP" });
-            Assert.Contains("ActualizarSalidas NM001", servidor.Salida);
-            Assert.Contains("AsignaEmpresa [EMP]", servidor.Salida);
+            Assert.True(servidor.Imprimio("ActualizarSalidas NM001"));
+            Assert.True(servidor.Imprimio("AsignaEmpresa [EMP]"));
         }
 
         [Fact]
@@ -135,7 +135,7 @@ namespace KNmSydazoBD.Tests
             servidor.Reiniciar();
             Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
             Assert.Equal(new object[] { "SELECT 1" }, datos);
-            Assert.Contains("ProgramLogin [ana]", servidor.Salida);
+            Assert.True(servidor.Imprimio("ProgramLogin [ana]"));
 
             servidor.Reiniciar();
             var fallo = Assert.Throws<COMException>(() => cliente.Generic(new object[] { 1 }, out datos));

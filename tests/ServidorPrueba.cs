@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -17,7 +18,7 @@ namespace KNmSydazoBD.Tests
     public sealed class ServidorPrueba : IDisposable
     {
         public readonly string Puerto = PuertoLibre().ToString();
-        public readonly ConcurrentQueue<string> Salida = new ConcurrentQueue<string>();
+        ConcurrentQueue<string> salida;
         Process proceso;
 
         public ServidorPrueba()
@@ -38,26 +39,35 @@ namespace KNmSydazoBD.Tests
         {
             // The tests run from tests/bin/CONFIG/net10.0; the solution builds the stand-in with
             // the same configuration.
-            var salida = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            string programa = Path.Combine(salida.Parent.Parent.Parent.Parent.FullName,
-                "stubs", "KNmSydazoWCF", "bin", salida.Parent.Name, "net48", "KNmSydazoWCF.exe");
+            var pruebas = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            string programa = Path.Combine(pruebas.Parent.Parent.Parent.Parent.FullName,
+                "stubs", "KNmSydazoWCF", "bin", pruebas.Parent.Name, "net48", "KNmSydazoWCF.exe");
             var escuchando = new ManualResetEventSlim();
-            proceso = new Process { StartInfo = new ProcessStartInfo("mono", programa + " " + Puerto) { RedirectStandardOutput = true } };
+            salida = new ConcurrentQueue<string>();
+            proceso = new Process { StartInfo = new ProcessStartInfo("mono", "\"" + programa + "\" " + Puerto) { RedirectStandardOutput = true } };
             proceso.OutputDataReceived += (sender, e) =>
             {
                 // The first line, or the end of the output when Mono fails, ends the wait below.
                 if (e.Data != null)
                 {
-                    Salida.Enqueue(e.Data);
+                    salida.Enqueue(e.Data);
                 }
                 escuchando.Set();
             };
             proceso.Start();
             proceso.BeginOutputReadLine();
-            if (!escuchando.Wait(TimeSpan.FromSeconds(30)) || Salida.IsEmpty)
+            if (!escuchando.Wait(TimeSpan.FromSeconds(30)) || salida.IsEmpty)
             {
                 throw new InvalidOperationException("The stand-in server did not start: " + programa);
             }
+        }
+
+        /// <summary>
+        /// Whether the server, since it last started, printed the line, which it does as it gets a call.
+        /// </summary>
+        public bool Imprimio(string linea)
+        {
+            return SpinWait.SpinUntil(() => salida.Contains(linea), TimeSpan.FromSeconds(5));
         }
 
         /// <summary>
