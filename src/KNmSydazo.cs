@@ -67,30 +67,19 @@ string pStError);
             {
                 throw new COMException( ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex)
             {
-                // Retries once on a fresh channel. A second transport failure inside this catch is
-                // not caught by the later handlers of this same try, so it leaves as the raw WCF
-                // exception, not a COMException. The update can also reach the service twice if
-                // the first attempt was applied before the connection dropped.
+                // The update may already have been applied before the connection dropped, so it is
+                // not sent again: the channel is rebuilt for the next call and the failure goes
+                // back to the caller.
                 InicializaServer();
-                object RespuestaOBJ = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (RespuestaOBJ == null)
-                {
-                    return DBNull.Value;
-                }
-                return RespuestaOBJ;
+                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
 
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                object RespuestaOBJ = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (RespuestaOBJ == null)
-                {
-                    return DBNull.Value;
-                }
-                return RespuestaOBJ;
+                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
             }
             catch (Exception ex)
             {                
@@ -323,11 +312,11 @@ string pStError);
         {
             Set_Appserver(g_valueA, g_valueB);
 
-            // ProgramLogin reports a dropped connection or timeout as 0, not 1, so this check
-            // passes and the retried call that follows runs against the new channel. Only a login
-            // the service itself answers with 1 stops the retry here, with its error text as the
-            // COM message.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // ProgramLogin reports a dropped connection or timeout as 0 with the transport's
+            // message as the error text, so the text is checked as well. A login the service
+            // answers with 1, or one that could not reach it, stops here, with its error text as
+            // the COM message.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || !string.IsNullOrEmpty(g_Txterror))
             {
                 throw new COMException(g_Txterror);
             }
@@ -345,8 +334,11 @@ string pStError);
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel without closing the old one. The two values are
-            // stored so InicializaServer can rebuild the channel with the same settings.
+            // Each call replaces the channel and aborts the old one, which a transport failure
+            // may have left unable to close. The two values are stored so InicializaServer can
+            // rebuild the channel with the same settings.
+            if (com != null)
+                ((System.ServiceModel.ICommunicationObject)com).Abort();
             com = new ServiceWrapper<IKNmSydazoWCF>(valueA, valueB).Channel;
         }
 
@@ -636,28 +628,18 @@ string pStError);
                 throw new COMException(ex.Message);
             }
 
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex)
             {
-                // EjecutarSQL retries after both a connection failure and a timeout, like
-                // AS_ApplyUpdates and AS_GetRecords. A statement that timed out on the client may
-                // still have run on the server and will run again here.
+                // EjecutarSQL reconnects after both a connection failure and a timeout, like
+                // AS_ApplyUpdates. The statement may still have run on the server, so it is not
+                // sent again: the failure goes back to the caller.
                 InicializaServer();
-                object[] arrDataOUT;
-                // The input is cast again because arrdataIN is scoped to the try block. A
-                // non-array input would already have failed earlier with InvalidCastException,
-                // which the general catch handles.
-                int Respuesta = com.EjecutarSQL((object[])pDataIN, out arrDataOUT, out pStError);
-                pDataOUT = arrDataOUT;
-                return Respuesta;
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                object[] arrDataOUT;
-                int Respuesta = com.EjecutarSQL((object[])pDataIN, out arrDataOUT, out
-               pStError);
-                pDataOUT = arrDataOUT;
-                return Respuesta;
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
             }
             catch (Exception ex)
             {

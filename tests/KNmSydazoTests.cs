@@ -63,6 +63,11 @@ namespace KNmSydazoBD.Tests
             parametros = DBNull.Value;
             cliente.AS_GetRecords("Empleados", -1, out registros, 0, null, ref parametros, ref ownerData);
             Assert.Equal(new object[] { "" }, cliente.AS_GetParams("Empleados", ref ownerData));
+
+            // A dropped connection leaves the update's fate unknown, so it is not sent again.
+            servidor.Reiniciar();
+            Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("Empleados", new object[] { "EMP02" }, 0, out errores, ref ownerData));
+            Assert.Equal("", cliente.AS_GetProviderNames());
         }
 
         [Fact]
@@ -132,10 +137,12 @@ namespace KNmSydazoBD.Tests
             Assert.Equal(1, cliente.EjecutarSQL(new object[] { "" }, out datos, out error));
             Assert.Equal("Sentencia SQL vacía", error);
 
+            // After a drop the statement is not sent again, but the channel is rebuilt for the next call.
             servidor.Reiniciar();
+            Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
+            Assert.True(servidor.Imprimio("ProgramLogin [ana]"));
             Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
             Assert.Equal(new object[] { "SELECT 1" }, datos);
-            Assert.True(servidor.Imprimio("ProgramLogin [ana]"));
 
             servidor.Reiniciar();
             var fallo = Assert.Throws<COMException>(() => cliente.Generic(new object[] { 1 }, out datos));
