@@ -46,7 +46,7 @@ string pStError);
         string g_Txterror;
         string g_valueA;
         string g_valueB;
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         #region IAppServer Members
 
@@ -173,7 +173,7 @@ string pStError);
             {
                 // AS_DataRequest, AS_GetProviderNames, AS_GetParams and AS_RowRequest reconnect
                 // and retry only on CommunicationException. A timeout goes back as an error
-                // carrying the inactivity Message instead.
+                // carrying MensajeInactividad instead.
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, arrParams);
                 
@@ -182,7 +182,7 @@ string pStError);
             {
                 // The message is the exception type name followed directly by the inactivity text,
                 // with no separator. The later methods put two spaces between them.
-                throw new COMException(((Exception)ex).GetType().FullName + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {                
@@ -211,7 +211,7 @@ string pStError);
             }
             catch (System.TimeoutException ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {                
@@ -238,7 +238,7 @@ string pStError);
             }
             catch (System.TimeoutException ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {                
@@ -265,7 +265,7 @@ string pStError);
             }
             catch (System.TimeoutException ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {                
@@ -293,7 +293,7 @@ string pStError);
 
             catch (System.TimeoutException ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {                
@@ -446,14 +446,14 @@ string pStError);
             catch (System.ServiceModel.CommunicationException ex)
             {               
                 // Generic and the methods after it do not reconnect. Transport failures and
-                // timeouts go back as the type name plus the inactivity Message.
-                throw new COMException(((Exception)ex).GetType().FullName + Message );
+                // timeouts go back as the type name plus MensajeInactividad.
+                throw new COMException(((Exception)ex).GetType().FullName + MensajeInactividad );
                 
             }
             catch (System.TimeoutException ex)
             {
 
-                throw new COMException(((Exception)ex).GetType().FullName + Message );
+                throw new COMException(((Exception)ex).GetType().FullName + MensajeInactividad );
             }
             catch (Exception ex)
             {                
@@ -476,12 +476,12 @@ string pStError);
 
             catch (System.ServiceModel.CommunicationException ex)
             {                
-                throw  new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw  new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
                 
-                throw new COMException(((Exception)ex).GetType().FullName  + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName  + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {                
@@ -505,11 +505,11 @@ string pStError);
             catch (System.ServiceModel.CommunicationException ex)
             {               
                
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {               
@@ -535,12 +535,12 @@ string pStError);
 
             catch (System.ServiceModel.CommunicationException ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
                 
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {                
@@ -565,12 +565,12 @@ string pStError);
             catch (System.ServiceModel.CommunicationException ex)
             {
                
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
                 
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {               
@@ -595,12 +595,12 @@ string pStError);
             catch (System.ServiceModel.CommunicationException ex)
             {
 
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
                 
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + Message);
+                throw new COMException(((Exception)ex).GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {               
