@@ -83,7 +83,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -139,7 +139,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
 
         }
@@ -186,7 +186,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
 
          
@@ -215,7 +215,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
 
         }
@@ -242,7 +242,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
 
         }
@@ -269,7 +269,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
 
         }
@@ -297,7 +297,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
 
         }
@@ -457,7 +457,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message );
+                throw new COMException(ex.GetType().FullName + ex.Message );
             }
 
         }
@@ -485,7 +485,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName  + "  " + ex.Message);
+                throw new COMException(ex.GetType().FullName  + "  " + ex.Message);
             }
 
         }
@@ -513,7 +513,7 @@ string pStError);
             }
             catch (Exception ex)
             {               
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
 
         }
@@ -544,7 +544,7 @@ string pStError);
             }
             catch (Exception ex)
             {                
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -574,7 +574,7 @@ string pStError);
             }
             catch (Exception ex)
             {               
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
 
         }
@@ -604,7 +604,7 @@ string pStError);
             }
             catch (Exception ex)
             {               
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
 
         }
@@ -643,7 +643,7 @@ string pStError);
             }
             catch (Exception ex)
             {
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
 
         }
