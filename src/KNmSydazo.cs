@@ -102,7 +102,7 @@ string pStError);
 
             // The service contract takes object[]. A single value, including the "" set just
             // above, is wrapped as a one-element array. For example, Params = 5 is sent as [5].
-            if ((Params is Object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 arrParams = (object[]) Params;
             }
