@@ -554,8 +554,7 @@ string pStError);
             {
                 object[] arrdataIN = (object[])pDataIN;
 
-                int Respuesta = com.GenerarRMT(arrdataIN);
-                return Respuesta;
+                return com.GenerarRMT(arrdataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
