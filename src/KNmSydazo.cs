@@ -73,13 +73,13 @@ string pStError);
                 // not sent again: the channel is rebuilt for the next call and the failure goes
                 // back to the caller.
                 InicializaServer();
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
 
             }
             catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                throw new COMException(((Exception)ex).GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             catch (Exception ex)
             {                
@@ -633,12 +633,12 @@ string pStError);
                 // AS_ApplyUpdates. The statement may still have run on the server, so it is not
                 // sent again: the failure goes back to the caller.
                 InicializaServer();
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
             catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                throw new COMException(((Exception)ex).GetType().FullName + "  " + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
             catch (Exception ex)
             {
